@@ -8,16 +8,12 @@ namespace WpfApp1.Tests
     {
         private const int SampleRate = 44100;
 
-        private static float Sine(float amplitude, int n, float frequency)
+        /// <summary>
+        /// Sets the provider up as the PlaySineWave methods do, reads 8 samples at offset 2 of a
+        /// buffer of 12, and checks them against amplitude * sin(2 * pi * n * 440 / 44100).
+        /// </summary>
+        private static void AssertReadsSineFromOffset(SineWaveProvider32 provider, float amplitude)
         {
-            return amplitude * (float)Math.Sin((2 * Math.PI * n * frequency) / SampleRate);
-        }
-
-        // Voices 2 and 3, as PlaySineWave2 and PlaySineWave3 set them up.
-        [Fact]
-        public void Read_FillsSineFromOffsetAndLeavesTheRestAlone()
-        {
-            var provider = new SineWaveProvider32(440f, 0.25f);
             provider.SetWaveFormat(SampleRate, 1);
             var buffer = new float[12];
             Array.Fill(buffer, 9f);
@@ -29,10 +25,17 @@ namespace WpfApp1.Tests
             Assert.Equal(9f, buffer[1]);
             for (int n = 0; n < 8; n++)
             {
-                Assert.Equal(Sine(0.25f, n, 440f), buffer[2 + n], 6);
+                Assert.Equal(amplitude * (float)Math.Sin((2 * Math.PI * n * 440f) / SampleRate), buffer[2 + n], 6);
             }
             Assert.Equal(9f, buffer[10]);
             Assert.Equal(9f, buffer[11]);
+        }
+
+        // Voices 2 and 3, as PlaySineWave2 and PlaySineWave3 make them.
+        [Fact]
+        public void Read_FillsSineFromOffsetAndLeavesTheRestAlone()
+        {
+            AssertReadsSineFromOffset(new SineWaveProvider32(440f, 0.25f), 0.25f);
         }
 
         [Fact]
@@ -48,38 +51,20 @@ namespace WpfApp1.Tests
             Assert.Equal(buffer[0], buffer[SampleRate]);
         }
 
-        // Voice 1, as PlaySineWave1 sets it up.
+        // Voice 1, as PlaySineWave1 makes it: the base keeps its default 0.25.
         [Fact]
-        public void Voice1_PeaksAtTheBaseDefaultAmplitude()
+        public void Voice1_PlaysAtTheBaseDefaultAmplitude()
         {
-            var provider = new CustomSineWaveProvider32(SampleRate / 4f, 0.25f);
-            provider.SetWaveFormat(SampleRate, 1);
+            var provider = new CustomSineWaveProvider32(440f, 0.25f);
             provider.Amplitude = 1f;
-            var buffer = new float[2];
 
-            provider.Read(buffer, 0, 2);
-
-            Assert.Equal(0f, buffer[0], 6);
-            Assert.Equal(0.25f, buffer[1], 6);
+            AssertReadsSineFromOffset(provider, 0.25f);
         }
 
         [Fact]
-        public void Read_ScalesTheBaseSamplesByAmplitudeFromOffset()
+        public void Read_ScalesTheBaseSamplesByAmplitude()
         {
-            var provider = new CustomSineWaveProvider32(440f, 0.5f);
-            provider.SetWaveFormat(SampleRate, 1);
-            var buffer = new float[6];
-            Array.Fill(buffer, 9f);
-
-            int read = provider.Read(buffer, 1, 4);
-
-            Assert.Equal(4, read);
-            Assert.Equal(9f, buffer[0]);
-            for (int n = 0; n < 4; n++)
-            {
-                Assert.Equal(0.125f * (float)Math.Sin((2 * Math.PI * n * 440f) / SampleRate), buffer[1 + n], 6);
-            }
-            Assert.Equal(9f, buffer[5]);
+            AssertReadsSineFromOffset(new CustomSineWaveProvider32(440f, 0.5f), 0.125f);
         }
 
         [Fact]
