@@ -93,8 +93,9 @@ namespace WpfApp1
         private static extern bool UnregisterHotKey(IntPtr hWnd, int id);
 
         /// <summary>
-        /// _isPlaying1 to _isPlaying3 are set by the worker thread that owns each voice and read on
-        /// the UI thread. _isPlaying0 exists only within a single PlaySineWave call.
+        /// _isPlaying1 to _isPlaying3 are set on the UI thread when PlaySineWave picks a voice, and
+        /// cleared by the worker thread that owns it. _isPlaying0 exists only within a single
+        /// PlaySineWave call.
         /// </summary>
         private bool _isPlaying0 = false;
         private bool _isPlaying1 = false;
@@ -183,6 +184,7 @@ namespace WpfApp1
             if (!_isPlaying1 && !_isPlaying0)
             {
                 _isPlaying0 = true;
+                _isPlaying1 = true;
                 Task.Run(() => PlaySineWave1(frequency, durationMs));
             }
 
@@ -190,6 +192,7 @@ namespace WpfApp1
             if (!_isPlaying2 && !_isPlaying0)
             {
                 _isPlaying0 = true;
+                _isPlaying2 = true;
                 Task.Run(() => PlaySineWave2(frequency, durationMs));
             }
 
@@ -197,6 +200,7 @@ namespace WpfApp1
             if (!_isPlaying3 && !_isPlaying0)
             {
                 _isPlaying0 = true;
+                _isPlaying3 = true;
                 Task.Run(() => PlaySineWave3(frequency, durationMs));
             }
 
@@ -315,13 +319,13 @@ namespace WpfApp1
 
         private void num1_Click(object sender, RoutedEventArgs e)
         {
-            if (float.TryParse(freqnum1.Text, out float baseFrequency))
+            if (float.TryParse(freqnum1.Text, out float baseFrequency) && int.TryParse(playtimetxt.Text, out int durationMs))
             {
                 // 使用 Task.Run 来将同步方法调用转换为异步执行
                 var task = Task.Run(() =>
                 {
                     // 使用 Dispatcher.Invoke 来确保在UI线程上执行PlaySineWave
-                    Dispatcher.Invoke(() => PlaySineWave(baseFrequency, int.Parse(playtimetxt.Text)));
+                    Dispatcher.Invoke(() => PlaySineWave(baseFrequency, durationMs));
                 });
             }
             else
@@ -332,13 +336,13 @@ namespace WpfApp1
 
         private void num2_Click(object sender, RoutedEventArgs e)
         {
-            if (float.TryParse(freqnum2.Text, out float baseFrequency))
+            if (float.TryParse(freqnum2.Text, out float baseFrequency) && int.TryParse(playtimetxt.Text, out int durationMs))
             {
                 // 使用 Task.Run 来将同步方法调用转换为异步执行
                 var task = Task.Run(() =>
                 {
                     // 使用 Dispatcher.Invoke 来确保在UI线程上执行PlaySineWave
-                    Dispatcher.Invoke(() => PlaySineWave(baseFrequency, int.Parse(playtimetxt.Text)));
+                    Dispatcher.Invoke(() => PlaySineWave(baseFrequency, durationMs));
                 });
             }
             else
@@ -349,13 +353,13 @@ namespace WpfApp1
 
         private void num3_Click(object sender, RoutedEventArgs e)
         {
-            if (float.TryParse(freqnum3.Text, out float baseFrequency))
+            if (float.TryParse(freqnum3.Text, out float baseFrequency) && int.TryParse(playtimetxt.Text, out int durationMs))
             {
                 // 使用 Task.Run 来将同步方法调用转换为异步执行
                 var task = Task.Run(() =>
                 {
                     // 使用 Dispatcher.Invoke 来确保在UI线程上执行PlaySineWave
-                    Dispatcher.Invoke(() => PlaySineWave(baseFrequency, int.Parse(playtimetxt.Text)));
+                    Dispatcher.Invoke(() => PlaySineWave(baseFrequency, durationMs));
                 });
             }
             else
@@ -366,13 +370,13 @@ namespace WpfApp1
 
         private void num4_Click(object sender, RoutedEventArgs e)
         {
-            if (float.TryParse(freqnum4.Text, out float baseFrequency))
+            if (float.TryParse(freqnum4.Text, out float baseFrequency) && int.TryParse(playtimetxt.Text, out int durationMs))
             {
                 // 使用 Task.Run 来将同步方法调用转换为异步执行
                 var task = Task.Run(() =>
                 {
                     // 使用 Dispatcher.Invoke 来确保在UI线程上执行PlaySineWave
-                    Dispatcher.Invoke(() => PlaySineWave(baseFrequency, int.Parse(playtimetxt.Text)));
+                    Dispatcher.Invoke(() => PlaySineWave(baseFrequency, durationMs));
                 });
             }
             else
@@ -383,13 +387,13 @@ namespace WpfApp1
 
         private void num5_Click(object sender, RoutedEventArgs e)
         {
-            if (float.TryParse(freqnum5.Text, out float baseFrequency))
+            if (float.TryParse(freqnum5.Text, out float baseFrequency) && int.TryParse(playtimetxt.Text, out int durationMs))
             {
                 // 使用 Task.Run 来将同步方法调用转换为异步执行
                 var task = Task.Run(() =>
                 {
                     // 使用 Dispatcher.Invoke 来确保在UI线程上执行PlaySineWave
-                    Dispatcher.Invoke(() => PlaySineWave(baseFrequency, int.Parse(playtimetxt.Text)));
+                    Dispatcher.Invoke(() => PlaySineWave(baseFrequency, durationMs));
                 });
             }
             else
@@ -400,13 +404,13 @@ namespace WpfApp1
 
         private void num6_Click(object sender, RoutedEventArgs e)
         {
-            if (float.TryParse(freqnum6.Text, out float baseFrequency))
+            if (float.TryParse(freqnum6.Text, out float baseFrequency) && int.TryParse(playtimetxt.Text, out int durationMs))
             {
                 // 使用 Task.Run 来将同步方法调用转换为异步执行
                 var task = Task.Run(() =>
                 {
                     // 使用 Dispatcher.Invoke 来确保在UI线程上执行PlaySineWave
-                    Dispatcher.Invoke(() => PlaySineWave(baseFrequency, int.Parse(playtimetxt.Text)));
+                    Dispatcher.Invoke(() => PlaySineWave(baseFrequency, durationMs));
                 });
             }
             else
@@ -417,14 +421,14 @@ namespace WpfApp1
 
         private void num7_Click(object sender, RoutedEventArgs e)
         {
-            if (float.TryParse(freqnum7.Text, out float baseFrequency))
+            if (float.TryParse(freqnum7.Text, out float baseFrequency) && int.TryParse(playtimetxt.Text, out int durationMs))
             {
 
                 // 使用 Task.Run 来将同步方法调用转换为异步执行
                 var task = Task.Run(() =>
                 {
                     // 使用 Dispatcher.Invoke 来确保在UI线程上执行PlaySineWave
-                    Dispatcher.Invoke(() => PlaySineWave(baseFrequency, int.Parse(playtimetxt.Text)));
+                    Dispatcher.Invoke(() => PlaySineWave(baseFrequency, durationMs));
                 });
             }
             else
@@ -435,13 +439,13 @@ namespace WpfApp1
 
         private void num8_Click(object sender, RoutedEventArgs e)
         {
-            if (float.TryParse(freqnum8.Text, out float baseFrequency))
+            if (float.TryParse(freqnum8.Text, out float baseFrequency) && int.TryParse(playtimetxt.Text, out int durationMs))
             {
                 // 使用 Task.Run 来将同步方法调用转换为异步执行
                 var task = Task.Run(() =>
                 {
                     // 使用 Dispatcher.Invoke 来确保在UI线程上执行PlaySineWave
-                    Dispatcher.Invoke(() => PlaySineWave(baseFrequency, int.Parse(playtimetxt.Text)));
+                    Dispatcher.Invoke(() => PlaySineWave(baseFrequency, durationMs));
                 });
             }
             else
@@ -452,13 +456,13 @@ namespace WpfApp1
 
         private void num9_Click(object sender, RoutedEventArgs e)
         {
-            if (float.TryParse(freqnum9.Text, out float baseFrequency))
+            if (float.TryParse(freqnum9.Text, out float baseFrequency) && int.TryParse(playtimetxt.Text, out int durationMs))
             {
                 // 使用 Task.Run 来将同步方法调用转换为异步执行
                 var task = Task.Run(() =>
                 {
                     // 使用 Dispatcher.Invoke 来确保在UI线程上执行PlaySineWave
-                    Dispatcher.Invoke(() => PlaySineWave(baseFrequency, int.Parse(playtimetxt.Text)));
+                    Dispatcher.Invoke(() => PlaySineWave(baseFrequency, durationMs));
                 });
             }
             else
@@ -491,9 +495,14 @@ namespace WpfApp1
                     if (value >= playtime.Minimum && value <= playtime.Maximum)
                     {
                         playtime.Value = value;
-                        // The frequency is parsed again with int.Parse, which throws if
-                        // frequencyTXT does not hold a whole number.
-                        PlaySineWave(int.Parse(frequencyTXT.Text), int.Parse(playtimetxt.Text));
+                        if (int.TryParse(frequencyTXT.Text, out int baseFrequency))
+                        {
+                            PlaySineWave(baseFrequency, int.Parse(playtimetxt.Text));
+                        }
+                        else
+                        {
+                            MessageBox.Show("Please enter a valid number.");
+                        }
                     }
                     else
                     {
