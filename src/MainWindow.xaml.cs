@@ -221,7 +221,7 @@ namespace WpfApp1
             // The constructor forwards only the frequency to the base class, so the base still
             // uses its default of 0.25. Setting Amplitude to 1 afterwards scales that by 1, giving
             // a peak of 0.25.
-            var sineWaveProvider = new CustomSineWaveProvider32((float)frequency, 0.25f);
+            var sineWaveProvider = new CustomSineWaveProvider32(frequency, 0.25f);
             // SetWaveFormat must run before Init, because Init reads WaveFormat and Read takes its
             // sample rate from it.
             sineWaveProvider.SetWaveFormat(44100, 1); // 44.1kHz, mono  
@@ -241,7 +241,7 @@ namespace WpfApp1
         private void PlaySineWave2(float frequency, int durationMs)
         {
             _isPlaying2 = true;
-            var sineWaveProvider = new SineWaveProvider32((float)frequency, 0.25f);
+            var sineWaveProvider = new SineWaveProvider32(frequency, 0.25f);
             sineWaveProvider.SetWaveFormat(44100, 1); // 44.1kHz, mono  
 
             using (var outputDevice = new WaveOutEvent())
@@ -258,7 +258,7 @@ namespace WpfApp1
         private void PlaySineWave3(float frequency, int durationMs)
         {
             _isPlaying3 = true;
-            var sineWaveProvider = new SineWaveProvider32((float)frequency, 0.25f);
+            var sineWaveProvider = new SineWaveProvider32(frequency, 0.25f);
             sineWaveProvider.SetWaveFormat(44100, 1); // 44.1kHz, mono  
 
             using (var outputDevice = new WaveOutEvent())
