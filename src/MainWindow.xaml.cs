@@ -21,8 +21,7 @@ namespace WpfApp1
         /// </summary>
         private void MainWindow_Loaded(object sender, RoutedEventArgs e)
         {
-            IntPtr handle;
-            handle = new WindowInteropHelper(this).Handle;
+            IntPtr handle = new WindowInteropHelper(this).Handle;
             HwndSource source = HwndSource.FromHwnd(handle);
             source.AddHook(WndProc);
             // The return value of RegisterHotKey is not checked. If another program already holds
@@ -44,8 +43,7 @@ namespace WpfApp1
         /// </summary>
         private void MainWindow_Closed(object sender, EventArgs e)
         {
-            IntPtr handle;
-            handle = new WindowInteropHelper(this).Handle;
+            IntPtr handle = new WindowInteropHelper(this).Handle;
             UnregisterHotKey(handle, HOTKEY_ID_1);
             UnregisterHotKey(handle, HOTKEY_ID_2);
             UnregisterHotKey(handle, HOTKEY_ID_3);
