@@ -320,7 +320,7 @@ namespace WpfApp1
             if (float.TryParse(freqnum1.Text, out float baseFrequency) && int.TryParse(playtimetxt.Text, out int durationMs))
             {
                 // 使用 Task.Run 来将同步方法调用转换为异步执行
-                var task = Task.Run(() =>
+                Task.Run(() =>
                 {
                     // 使用 Dispatcher.Invoke 来确保在UI线程上执行PlaySineWave
                     Dispatcher.Invoke(() => PlaySineWave(baseFrequency, durationMs));
@@ -337,7 +337,7 @@ namespace WpfApp1
             if (float.TryParse(freqnum2.Text, out float baseFrequency) && int.TryParse(playtimetxt.Text, out int durationMs))
             {
                 // 使用 Task.Run 来将同步方法调用转换为异步执行
-                var task = Task.Run(() =>
+                Task.Run(() =>
                 {
                     // 使用 Dispatcher.Invoke 来确保在UI线程上执行PlaySineWave
                     Dispatcher.Invoke(() => PlaySineWave(baseFrequency, durationMs));
@@ -354,7 +354,7 @@ namespace WpfApp1
             if (float.TryParse(freqnum3.Text, out float baseFrequency) && int.TryParse(playtimetxt.Text, out int durationMs))
             {
                 // 使用 Task.Run 来将同步方法调用转换为异步执行
-                var task = Task.Run(() =>
+                Task.Run(() =>
                 {
                     // 使用 Dispatcher.Invoke 来确保在UI线程上执行PlaySineWave
                     Dispatcher.Invoke(() => PlaySineWave(baseFrequency, durationMs));
@@ -371,7 +371,7 @@ namespace WpfApp1
             if (float.TryParse(freqnum4.Text, out float baseFrequency) && int.TryParse(playtimetxt.Text, out int durationMs))
             {
                 // 使用 Task.Run 来将同步方法调用转换为异步执行
-                var task = Task.Run(() =>
+                Task.Run(() =>
                 {
                     // 使用 Dispatcher.Invoke 来确保在UI线程上执行PlaySineWave
                     Dispatcher.Invoke(() => PlaySineWave(baseFrequency, durationMs));
@@ -388,7 +388,7 @@ namespace WpfApp1
             if (float.TryParse(freqnum5.Text, out float baseFrequency) && int.TryParse(playtimetxt.Text, out int durationMs))
             {
                 // 使用 Task.Run 来将同步方法调用转换为异步执行
-                var task = Task.Run(() =>
+                Task.Run(() =>
                 {
                     // 使用 Dispatcher.Invoke 来确保在UI线程上执行PlaySineWave
                     Dispatcher.Invoke(() => PlaySineWave(baseFrequency, durationMs));
@@ -405,7 +405,7 @@ namespace WpfApp1
             if (float.TryParse(freqnum6.Text, out float baseFrequency) && int.TryParse(playtimetxt.Text, out int durationMs))
             {
                 // 使用 Task.Run 来将同步方法调用转换为异步执行
-                var task = Task.Run(() =>
+                Task.Run(() =>
                 {
                     // 使用 Dispatcher.Invoke 来确保在UI线程上执行PlaySineWave
                     Dispatcher.Invoke(() => PlaySineWave(baseFrequency, durationMs));
@@ -423,7 +423,7 @@ namespace WpfApp1
             {
 
                 // 使用 Task.Run 来将同步方法调用转换为异步执行
-                var task = Task.Run(() =>
+                Task.Run(() =>
                 {
                     // 使用 Dispatcher.Invoke 来确保在UI线程上执行PlaySineWave
                     Dispatcher.Invoke(() => PlaySineWave(baseFrequency, durationMs));
@@ -440,7 +440,7 @@ namespace WpfApp1
             if (float.TryParse(freqnum8.Text, out float baseFrequency) && int.TryParse(playtimetxt.Text, out int durationMs))
             {
                 // 使用 Task.Run 来将同步方法调用转换为异步执行
-                var task = Task.Run(() =>
+                Task.Run(() =>
                 {
                     // 使用 Dispatcher.Invoke 来确保在UI线程上执行PlaySineWave
                     Dispatcher.Invoke(() => PlaySineWave(baseFrequency, durationMs));
@@ -457,7 +457,7 @@ namespace WpfApp1
             if (float.TryParse(freqnum9.Text, out float baseFrequency) && int.TryParse(playtimetxt.Text, out int durationMs))
             {
                 // 使用 Task.Run 来将同步方法调用转换为异步执行
-                var task = Task.Run(() =>
+                Task.Run(() =>
                 {
                     // 使用 Dispatcher.Invoke 来确保在UI线程上执行PlaySineWave
                     Dispatcher.Invoke(() => PlaySineWave(baseFrequency, durationMs));
