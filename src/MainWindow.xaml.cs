@@ -151,7 +151,7 @@ namespace WpfApp1
                     if (value >= frequency.Minimum && value <= frequency.Maximum)
                     {
                         frequency.Value = value;
-                        PlaySineWave(int.Parse(frequencyTXT.Text), 1000);
+                        PlaySineWave(value, 1000);
                     }
                     else
                     {
@@ -495,7 +495,7 @@ namespace WpfApp1
                         playtime.Value = value;
                         if (int.TryParse(frequencyTXT.Text, out int baseFrequency))
                         {
-                            PlaySineWave(baseFrequency, int.Parse(playtimetxt.Text));
+                            PlaySineWave(baseFrequency, value);
                         }
                         else
                         {
